@@ -1,0 +1,31 @@
+using System;
+using System.Net;
+
+namespace MwUpdDown
+{
+  class Program
+  {
+    static void Main(string[] args)
+    {
+      if (args.Length != 2)
+      {
+        return;
+      }
+      string buf_name = args[0];
+      string buf_path = args[1];
+      try
+      {
+        using (WebClient webClient = new WebClient())
+        {
+          webClient.DownloadFile("https://downloads.example/download/" + buf_name, buf_path + buf_name);
+        }
+      }
+      catch (Exception)
+      {
+      }
+
+
+    }
+
+  }
+}
