@@ -16,8 +16,9 @@ using System.Xml.Linq;
 using Zverejnovanie.Entity;
 using System.Net.Http.Formatting;
 using System.Net;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using NLog;
-using System.Web.Hosting;
 using System.Diagnostics.Eventing.Reader;
 
 namespace Zverejnovanie
@@ -520,6 +521,194 @@ namespace Zverejnovanie
         #endregion
 
         #region API
+        /// <summary>
+        /// Accepts the certificate of the customer-zone API, for which the API calls set this
+        /// callback.
+        /// </summary>
+        static bool ValidateServerCertificate(object sender, X509Certificate certificate, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+        {
+            return true;
+        }
+
+        /// <summary>
+        /// Makes the client that the calls below share, set up as in DeleteContract: JSON answers,
+        /// Basic authentication and the certificate rule.
+        /// </summary>
+        static HttpClient NewClient()
+        {
+            HttpClient newClient = new HttpClient();
+            newClient.BaseAddress = new Uri(url);
+            newClient.DefaultRequestHeaders.Accept.Clear();
+            newClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+
+            var byteArray = Encoding.ASCII.GetBytes(constUsername + ":" + password);
+            newClient.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(byteArray));
+
+            if (url == @"https://www.portal-host.example/customer_zone/api/")
+                ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(ValidateServerCertificate);
+
+            return newClient;
+        }
+
+        /// <summary>
+        /// Maps the source system's customer number to the portal's customer id. 0 means the
+        /// portal has no such customer.
+        /// </summary>
+        static async Task<int> GetCustNo(int originalId)
+        {
+            using (client = NewClient())
+            {
+                CustomerSearchResult result = await GetCustNoAsync(url + "customers/?original_id=" + originalId.ToString());
+                return result.results?.Length > 0 ? result.results[0].id : 0;
+            }
+        }
+
+        static async Task<UserResult> GetUser(string username)
+        {
+            using (client = NewClient())
+            {
+                return await GetUserAsync(url + "users/?username=" + Uri.EscapeDataString(username));
+            }
+        }
+
+        /// <summary>
+        /// All persons of one portal customer. None, or a failed call, gives an empty list.
+        /// </summary>
+        static async Task<List<Person>> GetPersons(int customer)
+        {
+            using (client = NewClient())
+            {
+                PersonSearchResult result = await GetPersonAsync(url + "persons/?customer=" + customer.ToString());
+                return result.results?.ToList() ?? new List<Person>();
+            }
+        }
+
+        static async Task<List<Invoice>> GetInvoices(int customer)
+        {
+            using (client = NewClient())
+            {
+                InvoiceSearchResult result = await GetInvoicesAsync(url + "invoices/?customer=" + customer.ToString());
+                return result.results?.ToList() ?? new List<Invoice>();
+            }
+        }
+
+        static async Task<List<Contract>> GetContracts(int customer)
+        {
+            using (client = NewClient())
+            {
+                ContractSearchResult result = await GetContractsAsync(url + "contracts/?customer=" + customer.ToString());
+                return result.results?.ToList() ?? new List<Contract>();
+            }
+        }
+
+        /// <summary>
+        /// The portal's contracts with this contract number.
+        /// </summary>
+        static async Task<List<Contract>> GetContract(string number)
+        {
+            using (client = NewClient())
+            {
+                ContractSearchResult result = await GetContractsAsync(url + "contracts/?contract_number=" + Uri.EscapeDataString(number));
+                return result.results?.ToList() ?? new List<Contract>();
+            }
+        }
+
+        static async Task<Event> GetEvent(int originalId)
+        {
+            using (client = NewClient())
+            {
+                return await GetEventAsync(url + "events/?original_id=" + originalId.ToString());
+            }
+        }
+
+        static async Task<List<EventRating>> GetEventRatings(int eventId)
+        {
+            using (client = NewClient())
+            {
+                EventRatingsResult result = await GetEventRatingsAsync(url + "event_ratings/?event=" + eventId.ToString());
+                return result.results?.ToList() ?? new List<EventRating>();
+            }
+        }
+
+        static async Task<Invoice> SendInvoice(Invoice invoice)
+        {
+            using (client = NewClient())
+            {
+                return await UploadInvoiceAsync(invoice);
+            }
+        }
+
+        static async Task<UserResult> CreateUser(Person person)
+        {
+            using (client = NewClient())
+            {
+                return await SendUserAsync(url + "users/", person);
+            }
+        }
+
+        static async Task<PersonResult> CreatePerson(Person person)
+        {
+            using (client = NewClient())
+            {
+                return await SendPersonAsync(url + "persons/", person);
+            }
+        }
+
+        static async Task<ContractResult> SendContract(Contract contract)
+        {
+            using (client = NewClient())
+            {
+                return await SendContractAsync(url + "contracts/", contract);
+            }
+        }
+
+        static async Task<LicenseResult> SendLicense(License license)
+        {
+            using (client = NewClient())
+            {
+                return await SendLicenseAsync(url + "licenses/", license);
+            }
+        }
+
+        /// <summary>
+        /// Writes the login back at its item address, so user.Id must hold the portal's id.
+        /// </summary>
+        static async Task<UserResult> UpdateUser(UserResult user)
+        {
+            using (client = NewClient())
+            {
+                User update = new User { id = user.Id, username = user.Username, email = user.Email, is_active = user.Is_active };
+                return await UpdateUserAsync(url + "users/" + user.Id.ToString() + "/", update);
+            }
+        }
+
+        static async Task<UserResult> ResetPassword(int id)
+        {
+            using (client = NewClient())
+            {
+                return await ResetPwdAsync(url + "users/" + id.ToString() + "/reset_password/");
+            }
+        }
+
+        static async Task<EventResult> SendEvent(Event ev)
+        {
+            using (client = NewClient())
+            {
+                return await UploadEventAsync(url + "events/", ev, false);
+            }
+        }
+
+        /// <summary>
+        /// Replaces the event at its item address, so ev.id must hold the portal's id.
+        /// </summary>
+        static async Task<EventResult> UpdateEvent(Event ev)
+        {
+            using (client = NewClient())
+            {
+                return await UploadEventAsync(url + "events/" + ev.id.ToString() + "/", ev, true);
+            }
+        }
+
         /// <summary>
         /// Sends a delete for one contract to the portal API. The item address ends in a slash
         /// after the id.

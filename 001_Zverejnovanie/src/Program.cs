@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -21,6 +22,15 @@ namespace Zverejnovanie
         public static string Token { get; set; }
         static string TypDokumentu { get; set; }
         static string TypExportu { get; set; }
+
+        /// <summary>
+        /// The portal API's client, made anew by each API call. url, constUsername and password
+        /// are the url, username and password settings of App.config.
+        /// </summary>
+        static HttpClient client;
+        static string url = ConfigurationManager.AppSettings["url"];
+        static string constUsername = ConfigurationManager.AppSettings["username"];
+        static string password = ConfigurationManager.AppSettings["password"];
 
         /// <summary>
         /// The body is parsed as a TokenResult whatever the status code is. An exception gives back

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Net;
 
 namespace MwUpdDown
@@ -17,7 +18,7 @@ namespace MwUpdDown
       {
         using (WebClient webClient = new WebClient())
         {
-          webClient.DownloadFile("https://downloads.example/download/" + buf_name, buf_path + buf_name);
+          webClient.DownloadFile(ConfigurationManager.AppSettings["url"] + buf_name, buf_path + buf_name);
         }
       }
       catch (Exception)

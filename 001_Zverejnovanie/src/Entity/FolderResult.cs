@@ -10,4 +10,11 @@ namespace Zverejnovanie.Entity
         public List<Folder> list { get; set; }
 
     }
+
+    /// <summary>
+    /// One folder of FolderResult.list. Nothing reads a member of it, so it has none.
+    /// </summary>
+    public class Folder
+    {
+    }
 }

@@ -6,6 +6,7 @@ using Newtonsoft.Json.Linq;
 using NLog;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Mail;
 
@@ -116,6 +117,30 @@ namespace Zverejnovanie.Entity
         public List<Error> errors { get; set; }
         public List<Mail> list { get; set; }
         public List<Mail> result { get; set; }
+    }
+
+    /// <summary>
+    /// Reads and writes a date-time as RFC 2445 text, e.g. 20190920T062534Z; one without the
+    /// trailing Z is taken as UTC too. A null stays null.
+    /// </summary>
+    public class JsonDateTimeConverterRfc2445 : JsonConverter<DateTimeOffset?>
+    {
+        static readonly string[] formats = { "yyyyMMdd'T'HHmmss'Z'", "yyyyMMdd'T'HHmmss" };
+
+        public override DateTimeOffset? ReadJson(JsonReader reader, Type objectType, DateTimeOffset? existingValue, bool hasExistingValue, JsonSerializer serializer)
+        {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
+            return DateTimeOffset.ParseExact((string)reader.Value, formats, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
+        }
+
+        public override void WriteJson(JsonWriter writer, DateTimeOffset? value, JsonSerializer serializer)
+        {
+            if (value == null)
+                writer.WriteNull();
+            else
+                writer.WriteValue(value.Value.UtcDateTime.ToString(formats[0], CultureInfo.InvariantCulture));
+        }
     }
 
     /// <summary>

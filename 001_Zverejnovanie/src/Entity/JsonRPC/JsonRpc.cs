@@ -178,6 +178,31 @@ namespace Zverejnovanie.Entity.JsonRPC
     } // Error
 
     /// <summary>
+    /// Base of the JSON-RPC clients. One SessionWebClient, sending JSON, serves every call, so the
+    /// session cookies carry over between them.
+    /// </summary>
+    internal abstract class Client
+    {
+        protected readonly SessionWebClient webClient;
+        protected readonly string url;
+
+        /// <summary>
+        /// timeout is in milliseconds; zero keeps the request's default.
+        /// </summary>
+        protected Client(string url, int timeout)
+        {
+            this.url = url;
+            webClient = new SessionWebClient { Timeout = timeout };
+            webClient.Headers["Content-Type"] = "application/json";
+        }
+
+        /// <summary>
+        /// Sends the request to url and reads the reply as TResponse.
+        /// </summary>
+        public abstract TResponse Rpc<TResponse>(Request request);
+    }
+
+    /// <summary>
     /// Класс специального WebClient с поддержкой cookieContainer (сохранение между запросами).
     /// </summary>
     internal class SessionWebClient : WebClient
