@@ -15,8 +15,7 @@ public class MwUpdDownTests
         File.WriteAllBytes(Path.Combine(served, "update.zip"), bytes);
 
         int port = Run.FreePort();
-        using Process server = Process.Start(new ProcessStartInfo("python3",
-            $"-m http.server --bind 127.0.0.1 {port} --directory {served}") { RedirectStandardError = true, RedirectStandardOutput = true })!;
+        using Process server = Run.Start(served, "python3", "-m", "http.server", "--bind", "127.0.0.1", port.ToString());
         try
         {
             Run.WaitForPort(port);

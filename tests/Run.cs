@@ -46,17 +46,25 @@ static class Run
     }
 
     /// <summary>
-    /// Runs the program in the folder and waits for it to end.
+    /// Starts a process in the folder, its output read and dropped.
+    /// </summary>
+    public static Process Start(string folder, string file, params string[] args)
+    {
+        var info = new ProcessStartInfo(file) { WorkingDirectory = folder, RedirectStandardOutput = true, RedirectStandardError = true };
+        foreach (string arg in args)
+            info.ArgumentList.Add(arg);
+        Process process = Process.Start(info)!;
+        process.BeginOutputReadLine();
+        process.BeginErrorReadLine();
+        return process;
+    }
+
+    /// <summary>
+    /// Runs the program of this output folder in the folder and waits for it to end.
     /// </summary>
     public static void Dotnet(string program, string folder, params string[] args)
     {
-        var info = new ProcessStartInfo("dotnet") { WorkingDirectory = folder, RedirectStandardOutput = true, RedirectStandardError = true };
-        info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, program + ".dll"));
-        foreach (string arg in args)
-            info.ArgumentList.Add(arg);
-        using Process process = Process.Start(info)!;
-        process.StandardOutput.ReadToEnd();
-        process.StandardError.ReadToEnd();
+        using Process process = Start(folder, "dotnet", [Path.Combine(AppContext.BaseDirectory, program + ".dll"), .. args]);
         process.WaitForExit();
     }
 }
