@@ -29,10 +29,10 @@ public sealed class Portal : IDisposable
     }
 
     /// <summary>
-    /// Writes the files into a fresh folder, each a minute newer than the one before, runs
-    /// Zverejnovanie there and returns the folder.
+    /// Writes the files into a fresh folder, each a minute newer than the one before, the last
+    /// a minute old, and returns the folder.
     /// </summary>
-    public string Publish(params (string name, string text)[] files)
+    public static string Folder(params (string name, string text)[] files)
     {
         string folder = Directory.CreateTempSubdirectory().FullName;
         for (int i = 0; i < files.Length; i++)
@@ -41,6 +41,15 @@ public sealed class Portal : IDisposable
             File.WriteAllText(path, files[i].text);
             File.SetLastWriteTime(path, DateTime.Now.AddMinutes(i - files.Length));
         }
+        return folder;
+    }
+
+    /// <summary>
+    /// Runs Zverejnovanie in a fresh folder holding the files and returns the folder.
+    /// </summary>
+    public string Publish(params (string name, string text)[] files)
+    {
+        string folder = Folder(files);
         Run.Dotnet("Zverejnovanie", folder);
         return folder;
     }
@@ -92,7 +101,27 @@ static class Export
 
     public static string Persons(params string[] persons) => $"<persons>{string.Concat(persons)}</persons>";
 
-    public static string Invoices(int customer, string number, string pdf) =>
-        $"<invoices><invoice><invoice_number>{number}</invoice_number><subject>Licencia</subject><customer>{customer}</customer>" +
-        $"<issue_date>2026-12-01</issue_date><due_date>2026-12-15</due_date><price>120.00</price><pdf_file>{pdf}</pdf_file></invoice></invoices>";
+    public static string Invoices(int customer, string number, string pdf, params string[] more) =>
+        $"<invoices>{Invoice(customer, number, pdf)}{string.Concat(more)}</invoices>";
+
+    public static string Invoice(int customer, string number, string pdf) =>
+        $"<invoice><invoice_number>{number}</invoice_number><subject>Licencia</subject><customer>{customer}</customer>" +
+        $"<issue_date>2026-12-01</issue_date><due_date>2026-12-15</due_date><price>120.00</price><pdf_file>{pdf}</pdf_file></invoice>";
+
+    public static string Contracts(params string[] contracts) => $"<contracts>{string.Concat(contracts)}</contracts>";
+
+    /// <summary>
+    /// A contract with a licence for each functional area.
+    /// </summary>
+    public static string Contract(int customer, string number, decimal price, params string[] areas) =>
+        $"<contract><customer>{customer}</customer><sequence_number>1</sequence_number><state>A</state><date>2026-01-01</date>" +
+        $"<contract_number>{number}</contract_number><price>{price}</price><system_support_price>0</system_support_price>" +
+        $"<contract_type>Z</contract_type><periodicity>12</periodicity>" +
+        $"<licenses>{string.Concat(areas.Select(a => $"<license><functional_area>{a}</functional_area></license>"))}</licenses></contract>";
+
+    public static string Events(int originalId, string name) =>
+        $"<events><event><original_id>{originalId}</original_id><name>{name}</name><description>Popis</description>" +
+        "<time>2026-12-20T09:00:00+01:00</time><duration>04:00:00</duration><price_per_person>50.00</price_per_person>" +
+        "<location>Žilina</location><max_participant_count>20</max_participant_count><registered_participant_count>0</registered_participant_count>" +
+        "<is_registration_open>true</is_registration_open><attachment_label></attachment_label><is_rating_open>false</is_rating_open></event></events>";
 }
