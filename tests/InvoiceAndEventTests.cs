@@ -42,14 +42,15 @@ public class InvoiceAndEventTests(Portal portal)
     }
 
     [Fact]
-    public void The_start_publishes_fresh_xml_and_number_files_oldest_first()
+    public void The_start_publishes_fresh_xml_and_number_files_oldest_first_and_reports_a_malformed_one()
     {
         string folder = Portal.Folder(
             ("customers.xml", Customers(800, "Obec Ôsma")),
             ("fa800.pdf", "%PDF-1.4"),
             ("invoices.xml", Invoices(800, "2600800", "fa800.pdf")),
             ("800", ""),
-            ("notes.txt", "800"));
+            ("notes.txt", "800"),
+            ("users.xml", "<users><user>"));
         File.WriteAllText(Path.Combine(folder, "contracts.xml"), Contracts(Contract(800, "Z 800", 100m)));
         File.SetLastWriteTime(Path.Combine(folder, "contracts.xml"), DateTime.Now.AddDays(-2));
 
@@ -60,6 +61,7 @@ public class InvoiceAndEventTests(Portal portal)
         Assert.Equal("2600800", deleted[^2].Element("invoice_number")!.Value);
         Assert.Equal("success", deleted[^1].Name.LocalName);
         Assert.Empty(portal.Get("customers/?original_id=800"));
+        Assert.Equal("File error", Assert.Single(Portal.Out(folder, "users.xml.out")).Element("error")!.Value);
         Assert.False(File.Exists(Path.Combine(folder, "contracts.xml.out")));
         Assert.False(File.Exists(Path.Combine(folder, "notes.txt.out")));
     }

@@ -120,18 +120,18 @@ namespace Zverejnovanie.Entity
     }
 
     /// <summary>
-    /// Reads and writes a date-time as RFC 2445 text, e.g. 20190920T062534Z; one without the
-    /// trailing Z is taken as UTC too. A null stays null.
+    /// Reads and writes a date-time as RFC 2445 text in UTC, e.g. 20190920T062534Z. A null stays
+    /// null.
     /// </summary>
     public class JsonDateTimeConverterRfc2445 : JsonConverter<DateTimeOffset?>
     {
-        static readonly string[] formats = { "yyyyMMdd'T'HHmmss'Z'", "yyyyMMdd'T'HHmmss" };
+        const string format = "yyyyMMdd'T'HHmmss'Z'";
 
         public override DateTimeOffset? ReadJson(JsonReader reader, Type objectType, DateTimeOffset? existingValue, bool hasExistingValue, JsonSerializer serializer)
         {
             if (reader.TokenType == JsonToken.Null)
                 return null;
-            return DateTimeOffset.ParseExact((string)reader.Value, formats, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
+            return DateTimeOffset.ParseExact((string)reader.Value, format, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal);
         }
 
         public override void WriteJson(JsonWriter writer, DateTimeOffset? value, JsonSerializer serializer)
@@ -139,7 +139,7 @@ namespace Zverejnovanie.Entity
             if (value == null)
                 writer.WriteNull();
             else
-                writer.WriteValue(value.Value.UtcDateTime.ToString(formats[0], CultureInfo.InvariantCulture));
+                writer.WriteValue(value.Value.UtcDateTime.ToString(format, CultureInfo.InvariantCulture));
         }
     }
 
