@@ -29,7 +29,8 @@ public class CustomerTests(Portal portal)
         Assert.Equal(login["id"]!.ToString(), Entry(results[1], "userid"));
         Assert.Equal(persons.Select(p => p!["id"]!.ToString()), results.Where(e => e.Element("personid") != null).Select(e => Entry(e, "personid")));
 
-        folder = portal.Publish(("customers.xml", Customers(100, "Obec Premenovaná")));
+        // An organization id need not be a number.
+        folder = portal.Publish(("customers.xml", Customers(100, "Obec Premenovaná").Replace("00312345", "SK00312345")));
 
         Assert.Equal(id, portal.CustomerId(100));
         Assert.Equal("Obec Premenovaná", (string)portal.Get("customers/?original_id=100")[0]!["name"]!);

@@ -53,7 +53,7 @@ public static class CsvExporter
     /// Every field is quoted, so semicolons and line breaks inside a value stay in one cell. For
     /// example, ab"c becomes "ab""c".
     /// </summary>
-    private static string Escape(string? value) 
+    internal static string Escape(string? value) 
     {
         if (string.IsNullOrEmpty(value))
             return "\"\"";

@@ -15,8 +15,8 @@ class CustomerSearchResult
 }
 
 /// <summary>
-/// Unlike Customer, the flags, codes and Organization_id here are non-nullable, so a JSON null for
-/// any of them fails deserialization. Original_id is a string here. Newtonsoft.Json matches these
+/// Unlike Customer, the flags and codes here are non-nullable, so a JSON null for any of them
+/// fails deserialization. Original_id and Organization_id are strings here. Newtonsoft.Json matches these
 /// PascalCase names to the keys case-insensitively.
 /// </summary>
 class CustomerResult
@@ -30,7 +30,7 @@ class CustomerResult
 	public string? Postcode { get; set; }
 	public bool Is_electronic_billing_allowed { get; set; }
 	public bool Is_gdpr_signed { get; set; }
-	public int Organization_id { get; set; }
+	public string? Organization_id { get; set; }
 	public string? Tax_id { get; set; }
 	public string? Value_added_tax_id { get; set; }
 	public string? Customer_type { get; set; }

@@ -45,14 +45,14 @@ public static class ExceptionExtensions
 			// Each exception is yielded before its children, so the outermost message comes first.
 			yield return ex;
 
-			// An AggregateException lists all of its inner exceptions before InnerException is
-			// followed.
+			// An AggregateException lists all of its inner exceptions. Its InnerException is the
+			// first of them, so it is followed only for other exceptions.
 			if (ex is AggregateException ae)
 				foreach (var e in ae.InnerExceptions.SelectMany(ie => GetInnerExceptions(ie, maxDepth - 1)))
 					yield return e;
-
-			foreach (var e in GetInnerExceptions(ex.InnerException, maxDepth - 1))
-				yield return e;
+			else
+				foreach (var e in GetInnerExceptions(ex.InnerException, maxDepth - 1))
+					yield return e;
 		}
 	}
 }

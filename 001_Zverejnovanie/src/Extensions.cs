@@ -10,6 +10,6 @@ namespace Zverejnovanie
         /// Serializes any object with Json.NET into a request body labelled application/json.
         /// </summary>
         public static StringContent AsJson(this object o)
-            => new StringContent(JsonConvert.SerializeObject(o), Encoding.ASCII, "application/json");
+            => new StringContent(JsonConvert.SerializeObject(o), Encoding.UTF8, "application/json");
     }
 }

@@ -225,9 +225,8 @@ namespace Zverejnovanie
                             command.Parameters.AddWithValue("@kod_str", "01");
                             // For example, "12345" becomes "0000012345".
                             command.Parameters.AddWithValue("@vs0", variabilny.PadLeft(10, '0'));
-                            // Time of issue as the first eight characters of the long time string
-                            // in the current culture, for example "14:05:09".
-                            command.Parameters.AddWithValue("@cas_vytd", DateTime.Now.ToLongTimeString().Substring(0, 8));
+                            // Time of issue as eight characters, for example "14:05:09".
+                            command.Parameters.AddWithValue("@cas_vytd", DateTime.Now.ToString("HH:mm:ss", CultureInfo.InvariantCulture));
                             command.Parameters.AddWithValue("@sumyv_ske", 'E');
                             command.Parameters.AddWithValue("@vcm", 'N');
                             command.Parameters.AddWithValue("@perio_ppf", 'X');
@@ -468,15 +467,15 @@ namespace Zverejnovanie
                     {
                         // The file name carries the event id and a timestamp, so repeated exports
                         // do not overwrite each other unless they fall in the same second.
-                        string fileName = "EventRatings_" + eventId + "_" + DateTime.Now.ToString("yyyyMMdd_hhmmss") + ".csv";
+                        string fileName = "EventRatings_" + eventId + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss") + ".csv";
                         if (!string.IsNullOrEmpty(path))
                             fileName = Path.Combine(path, fileName);
 
                         using (StreamWriter writer = new StreamWriter(fileName, false, Encoding.UTF8))
                         {
-                            writer.WriteLine($"Condition;Presentation;Lector;Applicability;Conditions;WouldAttend;Comment;FilledBy;Email");
+                            writer.WriteLine($"Content;Presentation;Lector;Applicability;Conditions;WouldAttend;Comment;FilledBy;Email");
                             foreach (var rating in ratings)
-                                writer.WriteLine($"{rating.conditions_rating};{rating.presentation_rating};{rating.lector_rating};{rating.applicability_rating};{rating.conditions_rating};{rating.would_you_attend_again};{rating.comments};{rating.filled_by};{rating.email}");
+                                writer.WriteLine($"{rating.content_rating};{rating.presentation_rating};{rating.lector_rating};{rating.applicability_rating};{rating.conditions_rating};{rating.would_you_attend_again};{CsvExporter.Escape(rating.comments)};{CsvExporter.Escape(rating.filled_by)};{rating.email}");
                         };
 
                         // The finally block still runs, so a successful export also writes

@@ -682,11 +682,10 @@ namespace Zverejnovanie
                                         item.customer = result;
                                         if (item.is_governor)
                                         {
-                                            // The existing login is reused only when the customer
-                                            // also had persons on the portal. With no previous
-                                            // persons a new login is created, even if GetUser
-                                            // found one.
-                                            if (persons.Count > 0)
+                                            // The login found by GetUser is reused, whether or not
+                                            // the customer had persons on the portal. Without one
+                                            // a new login is created.
+                                            if (persons.Count > 0 || user > 0)
                                             {
                                                 if (user > 0) //editing
                                                 {
@@ -736,7 +735,7 @@ namespace Zverejnovanie
                                                             {
                                                                 xml.Root.Add(
                                                                     new XElement("error",
-                                                                    new XElement("customer", user),
+                                                                    new XElement("customer", custnr),
                                                                     new XElement("message", "Nepodarilo sa aktualizovať email pre uživateľa."),
                                                                     new XElement("error", result3.Response)));
                                                             }

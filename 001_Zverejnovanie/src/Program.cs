@@ -271,7 +271,7 @@ namespace Zverejnovanie
             bytes.Headers.ContentType = MediaTypeHeaderValue.Parse("application/xml");
             HttpContent tkn = new StringContent(token);
             HttpContent stringContent = new StringContent(File.ReadAllText(path).Replace("\r\n",""));
-            HttpContent fileContent = new StringContent(new StreamReader(path).ReadToEnd(),Encoding.UTF8, "application/xml");
+            HttpContent fileContent = new StringContent(File.ReadAllText(path),Encoding.UTF8, "application/xml");
             try
             {
                 using (var formData = new MultipartFormDataContent())

@@ -86,7 +86,8 @@ namespace Zverejnovanie
 
         /// <summary>
         /// The caller's command text is changed in place and the command is disposed afterwards, so
-        /// the command cannot be reused. Any exception, including a failed open, is reported as 0.
+        /// the command cannot be reused. Any exception, including a failed open, is reported as 0,
+        /// and so is a statement that inserts no identity (SQL NULL).
         /// </summary>
         public int SqlExecIdent(SqlCommand sqlCom)
         {
@@ -103,10 +104,11 @@ namespace Zverejnovanie
 
 
                 // For example, "INSERT INTO T(a) VALUES(1)" becomes "SET NOCOUNT ON;INSERT INTO
-                // T(a) VALUES(1);SELECT @@IDENTITY AS NewID;". NOCOUNT keeps row counts from
-                // coming before the identity value.
+                // T(a) VALUES(1);SELECT SCOPE_IDENTITY() AS NewID;". NOCOUNT keeps row counts from
+                // coming before the identity value, and SCOPE_IDENTITY leaves out ids made by
+                // triggers.
                 sqlCom.CommandText = "SET NOCOUNT ON;" + sqlCom.CommandText
-                    + ";SELECT @@IDENTITY AS NewID;";
+                    + ";SELECT SCOPE_IDENTITY() AS NewID;";
 
 
                 retObj = sqlCom.ExecuteScalar();
@@ -125,11 +127,11 @@ namespace Zverejnovanie
                 }
                 sqlCom.Dispose();
             }
-            return int.Parse(retObj.ToString());
+            return retObj == DBNull.Value ? 0 : int.Parse(retObj.ToString());
         }
         /// <summary>
         /// The command text is used as is, so the statement itself must select the value returned
-        /// here. Errors yield 0, and the command is disposed.
+        /// here. Errors and SQL NULL yield 0, and the command is disposed.
         /// </summary>
         public int SqlExecIdentOut(SqlCommand sqlCom)
         {
@@ -158,7 +160,7 @@ namespace Zverejnovanie
                 dbCon.Close();
                 sqlCom.Dispose();
             }
-            return int.Parse(retObj.ToString());
+            return retObj == DBNull.Value ? 0 : int.Parse(retObj.ToString());
         }
 
         public itemType SqlExecSingle<itemType>(string cSql, itemType defaultObj) where itemType :IComparable

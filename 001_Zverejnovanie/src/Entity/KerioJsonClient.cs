@@ -1,5 +1,6 @@
 using System.Text;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 using Zverejnovanie.Entity.JsonRPC;
 
      
@@ -49,9 +50,10 @@ namespace Zverejnovanie.Entity
             }
             var valueResponse = JsonConvert.DeserializeObject<TResponse>(Encoding.UTF8.GetString(response));
 
-            // Only a GenericResponse is inspected, so other TResponse types never update Token.
-            // Any later response that carries a token replaces the stored one.
-            if (valueResponse is GenericResponse r && r.Result?.Value<string>("token") != null)
+            // Only a GenericResponse whose result is an object is inspected, so other TResponse
+            // types and array or plain results never update Token. Any later response that
+            // carries a token replaces the stored one.
+            if (valueResponse is GenericResponse r && r.Result is JObject && r.Result.Value<string>("token") != null)
             {
                 /*
                  * Update token, if we got a token. It usually
@@ -91,14 +93,21 @@ namespace Zverejnovanie.Entity
 
                 var oldType = webClient.Headers["Content-Type"];
                 webClient.Headers["Content-Type"] = type;
-                response = webClient.UploadData(this.url + url, "POST", data);
-                // Puts back the previous content type so later Rpc calls are unaffected.
-                webClient.Headers["Content-Type"] = oldType;
+                try
+                {
+                    response = webClient.UploadData(this.url + url, "POST", data);
+                }
+                finally
+                {
+                    // Puts back the previous content type, even when the upload fails, so later
+                    // Rpc calls are unaffected.
+                    webClient.Headers["Content-Type"] = oldType;
+                }
             }
             var valueResponse = JsonConvert.DeserializeObject<GenericResponse>(Encoding.UTF8.GetString(response));
 
 
-            if (valueResponse != null && valueResponse?.Result?.Value<string>("token") != null)
+            if (valueResponse != null && valueResponse.Result is JObject && valueResponse.Result.Value<string>("token") != null)
             {
                 /*
                  * Update token, if we got a token. It usually
