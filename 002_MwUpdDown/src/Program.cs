@@ -23,6 +23,8 @@ namespace MwUpdDown
       }
       catch (Exception)
       {
+        // A failed download ends with exit code 1, so the caller can tell that no file came.
+        Environment.ExitCode = 1;
       }
 
 
