@@ -16,8 +16,8 @@ class CustomerSearchResult
 
 /// <summary>
 /// Unlike Customer, the flags and codes here are non-nullable, so a JSON null for any of them
-/// fails deserialization. Original_id and Organization_id are strings here. Newtonsoft.Json matches these
-/// PascalCase names to the keys case-insensitively.
+/// fails deserialization. Original_id and Organization_id are strings here. Newtonsoft.Json
+/// matches these PascalCase names to the keys case-insensitively.
 /// </summary>
 class CustomerResult
 {
