@@ -52,7 +52,7 @@ namespace Zverejnovanie
             {
                 cmd.Parameters.AddWithValue("@cfakt", cisloFa);
 
-                return (double) sql.SqlExecSingle(cmd, 0.00);
+                return sql.SqlExecSingle(cmd, 0.00);
             }
 
         }
@@ -735,8 +735,6 @@ namespace Zverejnovanie
                         ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(ValidateServerCertificate);
 
 
-                    ContractResult result = new ContractResult();
-
                     return await DeleteContractAsync(builder.Uri.ToString());
                 }
             }
@@ -764,8 +762,6 @@ namespace Zverejnovanie
                         ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(ValidateServerCertificate);
 
 
-                    InvoiceResult result = new InvoiceResult();
-
                     return await DeleteInvoiceAsync(builder.Uri.ToString());
                 }
             }
@@ -792,8 +788,6 @@ namespace Zverejnovanie
                     if (url == @"https://www.portal-host.example/customer_zone/api/")
                         ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(ValidateServerCertificate);
 
-
-                    PersonResult result = new PersonResult();
 
                     return await DeletePersonAsync(builder.Uri.ToString());
                 }
@@ -823,8 +817,6 @@ namespace Zverejnovanie
                         ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(ValidateServerCertificate);
 
 
-                    UserResult result = new UserResult();
-
                     return await DeleteUserAsync(builder.Uri.ToString());
                 }
             }
@@ -853,8 +845,6 @@ namespace Zverejnovanie
                         ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(ValidateServerCertificate);
 
 
-                    CustomerResult result = new CustomerResult();
-
                     return await DeleteCustomerAsync(builder.Uri.ToString());
 
                 }
@@ -880,8 +870,6 @@ namespace Zverejnovanie
                     if (url == @"https://www.portal-host.example/customer_zone/api/")
                         ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(ValidateServerCertificate);
 
-
-                    CustomerResult result = new CustomerResult();
 
                     return await CreateCustomerAsync(client.BaseAddress.ToString(), customer);
                 }
@@ -910,8 +898,6 @@ namespace Zverejnovanie
                     if (url == @"https://www.portal-host.example/customer_zone/api/")
                         ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(ValidateServerCertificate);
 
-
-                    CustomerResult result = new CustomerResult();
 
                     return await UpdateCustomerAsync(builder.Uri.ToString(), customer);
                 }

@@ -130,7 +130,7 @@ namespace Zverejnovanie
                     requestStream.Write(bytes, 0, bytes.Length);
                 }
 
-                HttpWebResponse response = request.GetResponseNoException() as HttpWebResponse;
+                HttpWebResponse response = request.GetResponseNoException();
                 using (Stream streamResponse = response.GetResponseStream())
                 {
                     // Only 200 counts as success here. Any other status, including other 2xx
@@ -185,7 +185,6 @@ namespace Zverejnovanie
                 // multipart form instead.
                 if (client.BaseAddress.ToString() == "https://test.socpoist.sk/")
                 {
-                    var reqData = new RequestData<string>(Convert.ToBase64String(file));
                     // ASCII is enough here because the literal and the base64 text hold only ASCII
                     // characters.
                     HttpResponseMessage response = await client.PostAsync(path, new StringContent(base64file, Encoding.ASCII, "application/json"));
@@ -750,37 +749,22 @@ namespace Zverejnovanie
         {
             EventResult eventResult = new EventResult();
 
-            // original_id and the counts are sent as their ToString text in the current culture.
-            HttpContent content3 = new StringContent(ev.original_id.ToString());
-            HttpContent content4 = new StringContent(ev.name);
-            HttpContent content5 = new StringContent(ev.description);
-            HttpContent content6 = new StringContent(ev.time);
-            HttpContent content7 = new StringContent(ev.duration);
-            HttpContent content8 = new StringContent(ev.price_per_person);
-            HttpContent content9 = new StringContent(ev.location);
-            HttpContent content10 = new StringContent(ev.max_participant_count.ToString());
-            HttpContent content11 = new StringContent(ev.registered_participant_count.ToString());
-            // bool.ToString gives "True" or "False" with a capital letter. That is the text the
-            // server receives for this field and for is_rating_open.
-            HttpContent content12 = new StringContent(ev.is_registration_open.ToString());
-
-            // A null or empty label is still sent as an empty field, so the attachment_label part
-            // is always present.
-            HttpContent content17 = new StringContent((!string.IsNullOrEmpty(ev.attachment_label) ? ev.attachment_label : ""));
-
-            HttpContent content20 = new StringContent(ev.is_rating_open.ToString());
             using (var formData = new MultipartFormDataContent())
             {
-                formData.Add(content3, "original_id");
-                formData.Add(content4, "name");
-                formData.Add(content5, "description");
-                formData.Add(content6, "time");
-                formData.Add(content7, "duration");
-                formData.Add(content8, "price_per_person");
-                formData.Add(content9, "location");
-                formData.Add(content10, "max_participant_count");
-                formData.Add(content11, "registered_participant_count");
-                formData.Add(content12, "is_registration_open");
+                // original_id and the counts are sent as their ToString text in the current
+                // culture.
+                formData.Add(new StringContent(ev.original_id.ToString()), "original_id");
+                formData.Add(new StringContent(ev.name), "name");
+                formData.Add(new StringContent(ev.description), "description");
+                formData.Add(new StringContent(ev.time), "time");
+                formData.Add(new StringContent(ev.duration), "duration");
+                formData.Add(new StringContent(ev.price_per_person), "price_per_person");
+                formData.Add(new StringContent(ev.location), "location");
+                formData.Add(new StringContent(ev.max_participant_count.ToString()), "max_participant_count");
+                formData.Add(new StringContent(ev.registered_participant_count.ToString()), "registered_participant_count");
+                // bool.ToString gives "True" or "False" with a capital letter. That is the text the
+                // server receives for this field and for is_rating_open.
+                formData.Add(new StringContent(ev.is_registration_open.ToString()), "is_registration_open");
 
                 // attachment is a local file path. Its part is added only when one is set, and the
                 // whole file is read into memory.
@@ -789,8 +773,10 @@ namespace Zverejnovanie
                     HttpContent bytes = new ByteArrayContent(File.ReadAllBytes(ev.attachment));
                     formData.Add(bytes, "attachment", Path.GetFileName(ev.attachment));
                 }
-                formData.Add(content17, "attachment_label");
-                formData.Add(content20, "is_rating_open");
+                // A null or empty label is still sent as an empty field, so the attachment_label
+                // part is always present.
+                formData.Add(new StringContent((!string.IsNullOrEmpty(ev.attachment_label) ? ev.attachment_label : "")), "attachment_label");
+                formData.Add(new StringContent(ev.is_rating_open.ToString()), "is_rating_open");
 
 
 
@@ -866,20 +852,14 @@ namespace Zverejnovanie
         {
            
             HttpContent bytes = new ByteArrayContent(File.ReadAllBytes(invoice.pdf_file));
-            HttpContent content1 = new StringContent(invoice.customer.ToString());
-            HttpContent content3 = new StringContent(invoice.invoice_number);
-            HttpContent content4 = new StringContent(invoice.subject);
-            HttpContent content6 = new StringContent(invoice.issue_date);
-            HttpContent content7 = new StringContent(invoice.due_date);
-            HttpContent content8 = new StringContent(invoice.price);
             using (var formData = new MultipartFormDataContent())
             {
-                formData.Add(content1, "customer");
-                formData.Add(content3, "invoice_number");
-                formData.Add(content4, "subject");
-                formData.Add(content6, "issue_date");
-                formData.Add(content7, "due_date");
-                formData.Add(content8, "price");
+                formData.Add(new StringContent(invoice.customer.ToString()), "customer");
+                formData.Add(new StringContent(invoice.invoice_number), "invoice_number");
+                formData.Add(new StringContent(invoice.subject), "subject");
+                formData.Add(new StringContent(invoice.issue_date), "issue_date");
+                formData.Add(new StringContent(invoice.due_date), "due_date");
+                formData.Add(new StringContent(invoice.price), "price");
                 formData.Add(bytes, "pdf_file", Path.GetFileName(invoice.pdf_file));
 
                 HttpResponseMessage response = await client.PostAsync(url + "invoices/", formData);
