@@ -227,19 +227,19 @@ namespace Zverejnovanie
                                     {
                                         int originalCustNo = invoice.customer;
                                         invoice.customer = result;
-                                        Invoice test = await SendInvoice(invoice);
+                                        Invoice sent = await SendInvoice(invoice);
                                         // A positive id in the reply means success. The success
                                         // entry takes invoice_number and pdf_file from the
                                         // portal's reply. The error entry takes the response from
                                         // the invoice that was sent.
-                                        if (test.id > 0)
+                                        if (sent.id > 0)
                                         {
                                             xml.Root.Add(
                                                 new XElement("success",
-                                                new XElement("id", test.id),
+                                                new XElement("id", sent.id),
                                                 new XElement("customer", originalCustNo),
-                                                new XElement("invoice_number", test.invoice_number),
-                                                new XElement("pdf_file", test.pdf_file)));
+                                                new XElement("invoice_number", sent.invoice_number),
+                                                new XElement("pdf_file", sent.pdf_file)));
                                         } else
                                         {
                                             xml.Root.Add(
@@ -288,25 +288,25 @@ namespace Zverejnovanie
                                     string json = JsonConvert.SerializeObject(list.Customers[i]);
                                     Customer cus = JsonConvert.DeserializeObject<Customer>(json);
                                     // Upsert keyed on original_id: an existing portal customer is
-                                    // updated, otherwise one is created. Either way test.Id > 0
-                                    // marks success.
+                                    // updated, otherwise one is created. Either way
+                                    // customerResult.Id > 0 marks success.
                                     int result = await GetCustNo(cus.original_id);
-                                    CustomerResult test = new CustomerResult();
+                                    CustomerResult customerResult = new CustomerResult();
                                     if (result > 0)
                                     {
                                         // Setting the id makes UpdateCustomer target the existing
                                         // record.
                                         cus.id = result;
-                                        test = await UpdateCustomer(cus);
+                                        customerResult = await UpdateCustomer(cus);
                                     } else
                                     {
-                                        test = await CreateCustomer(cus);
+                                        customerResult = await CreateCustomer(cus);
                                     }                                    
-                                    if (test.Id > 0)
+                                    if (customerResult.Id > 0)
                                     {
                                         xml.Root.Add(
                                             new XElement("success",
-                                            new XElement("customerid", test.Id),
+                                            new XElement("customerid", customerResult.Id),
                                             new XElement("customer_originalid", cus.original_id)));
                                         // Reached only after the customer call succeeded, so
                                         // persons always get a valid portal id. Persons are added
@@ -323,17 +323,17 @@ namespace Zverejnovanie
                                                 if (item.is_governor)
                                                 {
                                                     item.username = "statutar" + cus.original_id;
-                                                    UserResult result2 = await CreateUser(item);
-                                                    if (result2.Id > 0)
+                                                    UserResult newUser = await CreateUser(item);
+                                                    if (newUser.Id > 0)
                                                     {
                                                         // item.user links the person to the login by the
                                                         // login's id as text. If CreateUser fails, item.user
                                                         // keeps its value from the file and the person is
                                                         // still created.
-                                                        item.user = result2.Id.ToString();
+                                                        item.user = newUser.Id.ToString();
                                                         xml.Root.Add(
                                                             new XElement("success",
-                                                            new XElement("userid", result2.Id),
+                                                            new XElement("userid", newUser.Id),
                                                             new XElement("person_originalid", item.original_id)));
                                                     }
                                                     else
@@ -342,7 +342,7 @@ namespace Zverejnovanie
                                                             new XElement("error",
                                                             new XElement("person_originalid", item.original_id),
                                                             new XElement("message", "Nepodarilo sa vytvoriť použivateľa."),
-                                                            new XElement("error", result2.Response)));
+                                                            new XElement("error", newUser.Response)));
                                                     }
                                                 }
                                                 else
@@ -353,7 +353,7 @@ namespace Zverejnovanie
                                                 }
                                                 // Attached to the portal id from the create or
                                                 // update above, not to original_id.
-                                                item.customer = test.Id;
+                                                item.customer = customerResult.Id;
                                                 PersonResult personResult = await CreatePerson(item);
                                                 if (personResult.Id > 0)
                                                 {
@@ -379,7 +379,7 @@ namespace Zverejnovanie
                                             new XElement("error",
                                             new XElement("customer", cus.original_id),
                                             new XElement("message", "Nepodarilo sa vytvoriť zákazníka."),
-                                            new XElement("error", test.Response)));                                        
+                                            new XElement("error", customerResult.Response)));                                        
                                     }                                    
                                 }
                             }
@@ -441,13 +441,13 @@ namespace Zverejnovanie
                                         // The filter compares against the source customer number,
                                         // so it must run before contract.customer is overwritten
                                         // with the portal id on the following lines.
-                                        List<Contract> list2 = list.Contracts.Where(c => c.customer == custnr).ToList();
-                                        foreach (Contract contract in list2)
+                                        List<Contract> customerContracts = list.Contracts.Where(c => c.customer == custnr).ToList();
+                                        foreach (Contract contract in customerContracts)
                                         {
-                                            int orignalCustNo = contract.customer;
+                                            int originalCustNo = contract.customer;
                                             contract.customer = result;
-                                            ContractResult test = await SendContract(contract);
-                                            if (test.Id > 0)
+                                            ContractResult contractResult = await SendContract(contract);
+                                            if (contractResult.Id > 0)
                                             {
                                                 if (contract.licenses != null &&
                                                     contract.licenses.Licenses.Count > 0)
@@ -459,13 +459,13 @@ namespace Zverejnovanie
                                                         // portal id. A failed contract sends none of its
                                                         // licenses. A failed license does not undo the
                                                         // contract.
-                                                        license.contract = test.Id;
-                                                        LicenseResult result2 = await SendLicense(license);
-                                                        if (result2.Id > 0)
+                                                        license.contract = contractResult.Id;
+                                                        LicenseResult licenseResult = await SendLicense(license);
+                                                        if (licenseResult.Id > 0)
                                                         {                                                           
                                                             xml.Root.Add(
                                                                 new XElement("success",
-                                                                new XElement("license", result2.Id),
+                                                                new XElement("license", licenseResult.Id),
                                                                 new XElement("contract_number", contract.contract_number)));                                                            
                                                         }
                                                         else
@@ -474,7 +474,7 @@ namespace Zverejnovanie
                                                                 new XElement("error",
                                                                 new XElement("contract_number", contract.contract_number),
                                                                 new XElement("message", "Nepodarilo sa vytvoriť licenciu."),
-                                                                new XElement("error", result2.Response)));
+                                                                new XElement("error", licenseResult.Response)));
                                                         }
                                                     }
                                                 }
@@ -482,8 +482,8 @@ namespace Zverejnovanie
                                                 // license entries in the result.
                                                 xml.Root.Add(
                                                     new XElement("success",
-                                                    new XElement("id", test.Id),
-                                                    new XElement("customer", orignalCustNo),
+                                                    new XElement("id", contractResult.Id),
+                                                    new XElement("customer", originalCustNo),
                                                     new XElement("contract_number", contract.contract_number)
                                                     ));
                                             }
@@ -491,10 +491,10 @@ namespace Zverejnovanie
                                             {
                                                 xml.Root.Add(
                                                     new XElement("error",
-                                                    new XElement("customer", orignalCustNo),
+                                                    new XElement("customer", originalCustNo),
                                                     new XElement("contract_number", contract.contract_number),
                                                     new XElement("message", "Nepodarilo sa zverejniť zmluvu."),
-                                                    new XElement("error", test.Response)
+                                                    new XElement("error", contractResult.Response)
                                                 ));
                                             }
                                         }
@@ -556,25 +556,25 @@ namespace Zverejnovanie
                                             }
                                         }
 
-                                        int orignalCustNo = item.customer;
+                                        int originalCustNo = item.customer;
                                         // The source number is kept for the result entries and
                                         // replaced by the portal id for the send.
                                         item.customer = result;
-                                        ContractResult test = await SendContract(item);
-                                        if (test.Id > 0)
+                                        ContractResult contractResult = await SendContract(item);
+                                        if (contractResult.Id > 0)
                                         {
                                             if (item.licenses != null &&
                                                 item.licenses.Licenses.Count > 0)
                                             {
                                                 foreach (License license in item.licenses.Licenses)
                                                 {
-                                                    license.contract = test.Id;
-                                                    LicenseResult result2 = await SendLicense(license);
-                                                    if (result2.Id > 0)
+                                                    license.contract = contractResult.Id;
+                                                    LicenseResult licenseResult = await SendLicense(license);
+                                                    if (licenseResult.Id > 0)
                                                     {
                                                         xml.Root.Add(
                                                             new XElement("success",
-                                                            new XElement("license", result2.Id),
+                                                            new XElement("license", licenseResult.Id),
                                                             new XElement("contract_number", item.contract_number)));
                                                     }
                                                     else
@@ -583,15 +583,15 @@ namespace Zverejnovanie
                                                             new XElement("error",
                                                             new XElement("contract_number", item.contract_number),
                                                             new XElement("message", "Nepodarilo sa vytvoriť licenciu."),
-                                                            new XElement("error", result2.Response)));
+                                                            new XElement("error", licenseResult.Response)));
                                                     }
                                                 }
                                             }
 
                                             xml.Root.Add(
                                                 new XElement("success",
-                                                new XElement("id", test.Id),
-                                                new XElement("customer", orignalCustNo),
+                                                new XElement("id", contractResult.Id),
+                                                new XElement("customer", originalCustNo),
                                                 new XElement("contract_number", item.contract_number)
                                                 ));
                                         }
@@ -599,10 +599,10 @@ namespace Zverejnovanie
                                         {
                                             xml.Root.Add(
                                                 new XElement("error",
-                                                new XElement("customer", orignalCustNo),
+                                                new XElement("customer", originalCustNo),
                                                 new XElement("contract_number", item.contract_number),
                                                 new XElement("message", "Nepodarilo sa zverejniť zmluvu."),
-                                                new XElement("error", test.Response)
+                                                new XElement("error", contractResult.Response)
                                             ));
                                         }
                                     } else
@@ -644,8 +644,8 @@ namespace Zverejnovanie
                                     // The governor login is read before any person is deleted. Its
                                     // Id, 0 when none is found, decides below whether a login is
                                     // edited or created.
-                                    UserResult user2 = await GetUser("statutar" + custnr.ToString());
-                                    user = user2.Id;
+                                    UserResult login = await GetUser("statutar" + custnr.ToString());
+                                    user = login.Id;
                                     // Every existing person of the customer is deleted and the
                                     // file's persons are created anew. The file therefore has to
                                     // list all of a customer's persons, not only the changed ones.
@@ -673,8 +673,8 @@ namespace Zverejnovanie
                                     }
 
                                     //upload persons
-                                    List<Person> list2 = list.Persons.Where(p => p.customer == custnr).ToList();
-                                    foreach (Person item in list2)
+                                    List<Person> customerPersons = list.Persons.Where(p => p.customer == custnr).ToList();
+                                    foreach (Person item in customerPersons)
                                     {
                                         // item.customer holds the source number up to here.
                                         // originalCustNr keeps it for the login name.
@@ -699,11 +699,11 @@ namespace Zverejnovanie
                                                         // differing only in letter case cause no update.
                                                         // Only an actual change updates the login and resets
                                                         // its password.
-                                                        if (user2.Email.ToLower() != item.user.ToLower())
+                                                        if (login.Email.ToLower() != item.user.ToLower())
                                                         {
-                                                            user2.Email = item.user;
-                                                            UserResult result3 = await UpdateUser(user2);
-                                                            if (result3.Id > 0)
+                                                            login.Email = item.user;
+                                                            UserResult updatedUser = await UpdateUser(login);
+                                                            if (updatedUser.Id > 0)
                                                             {
                                                                 xml.Root.Add(
                                                                     new XElement("success",
@@ -714,8 +714,8 @@ namespace Zverejnovanie
                                                                 // Every e-mail change is followed by a password
                                                                 // reset, counted as done only when Response is
                                                                 // exactly "success".
-                                                                UserResult result4 = await ResetPassword(result3.Id);
-                                                                if (result4.Response == "success")
+                                                                UserResult reset = await ResetPassword(updatedUser.Id);
+                                                                if (reset.Response == "success")
                                                                 {
                                                                     xml.Root.Add(
                                                                         new XElement("success",
@@ -728,7 +728,7 @@ namespace Zverejnovanie
                                                                         new XElement("error",
                                                                         new XElement("customer", custnr),
                                                                         new XElement("message", "Nepodarilo sa resetovať heslo pre štatutára."),
-                                                                        new XElement("error", result4.Response)));
+                                                                        new XElement("error", reset.Response)));
                                                                 }
                                                             }
                                                             else
@@ -737,7 +737,7 @@ namespace Zverejnovanie
                                                                     new XElement("error",
                                                                     new XElement("customer", custnr),
                                                                     new XElement("message", "Nepodarilo sa aktualizovať email pre uživateľa."),
-                                                                    new XElement("error", result3.Response)));
+                                                                    new XElement("error", updatedUser.Response)));
                                                             }
                                                         }
                                                     }
@@ -763,8 +763,8 @@ namespace Zverejnovanie
 
                                                         // A newly created login always gets a password reset
                                                         // right away.
-                                                        UserResult result2 = await ResetPassword(newUser.Id);
-                                                        if (result2.Response == "success")
+                                                        UserResult reset = await ResetPassword(newUser.Id);
+                                                        if (reset.Response == "success")
                                                         {
                                                             xml.Root.Add(
                                                                 new XElement("success",
@@ -777,7 +777,7 @@ namespace Zverejnovanie
                                                                 new XElement("error",
                                                                 new XElement("customer", custnr),
                                                                 new XElement("message", "Nepodarilo sa resetovať heslo pre štatutára."),
-                                                                new XElement("error", result2.Response)));
+                                                                new XElement("error", reset.Response)));
                                                         }
                                                     }
                                                     else
@@ -802,8 +802,8 @@ namespace Zverejnovanie
                                                         new XElement("userid", newUser.Id),
                                                         new XElement("person_originalid", item.original_id)));
 
-                                                    UserResult result2 = await ResetPassword(newUser.Id);
-                                                    if (result2.Response == "success")
+                                                    UserResult reset = await ResetPassword(newUser.Id);
+                                                    if (reset.Response == "success")
                                                     {
                                                         xml.Root.Add(
                                                             new XElement("success",
@@ -816,7 +816,7 @@ namespace Zverejnovanie
                                                             new XElement("error",
                                                             new XElement("customer", custnr),
                                                             new XElement("message", "Nepodarilo sa resetovať heslo pre štatutára."),
-                                                            new XElement("error", result2.Response)));
+                                                            new XElement("error", reset.Response)));
                                                     }
                                                 }
                                                 else
@@ -895,8 +895,8 @@ namespace Zverejnovanie
                                             if (!String.IsNullOrEmpty(item.email))
                                             {
                                                 result.Email = item.email;
-                                                UserResult result3 = await UpdateUser(result);
-                                                if (result3.Id > 0)
+                                                UserResult updatedUser = await UpdateUser(result);
+                                                if (updatedUser.Id > 0)
                                                 {
                                                     xml.Root.Add(
                                                         new XElement("success",
@@ -904,7 +904,7 @@ namespace Zverejnovanie
                                                         new XElement("user", username),
                                                         new XElement("email", item.email)));
 
-                                                    userResult = await ResetPassword(result3.Id);
+                                                    userResult = await ResetPassword(updatedUser.Id);
                                                     if (userResult.Response == "success")
                                                     {
                                                         xml.Root.Add(
@@ -927,7 +927,7 @@ namespace Zverejnovanie
                                                         new XElement("error",
                                                         new XElement("customer", item.id),
                                                         new XElement("message", "Nepodarilo sa aktualizovať email pre uživateľa."),
-                                                        new XElement("error", result3.Response)));
+                                                        new XElement("error", updatedUser.Response)));
                                                 }
                                             }
                                             else
@@ -981,33 +981,33 @@ namespace Zverejnovanie
                             {                         
                                 foreach (Event item in list.Events)
                                 {
-                                    EventResult test = await SendEvent(item);
+                                    EventResult eventResult = await SendEvent(item);
                                     // Events alone are judged by an empty Response rather than a
                                     // positive Id. The next branch compares the whole response
                                     // text character for character with the portal's duplicate
                                     // original_id message. Any other wording, key order or spacing
                                     // is reported as a failed create.
-                                    if (String.IsNullOrEmpty(test.Response))
+                                    if (String.IsNullOrEmpty(eventResult.Response))
                                     {
                                         xml.Root.Add(
                                             new XElement("success",
-                                            new XElement("eventid", test.Id),
+                                            new XElement("eventid", eventResult.Id),
                                             new XElement("event_originalid", item.original_id)));
-                                    } else if (test.Response == "{\"original_id\":[\"udalosť s týmto originálne ID už existuje.\"]}")
+                                    } else if (eventResult.Response == "{\"original_id\":[\"udalosť s týmto originálne ID už existuje.\"]}")
                                     {
                                         // The existing event is found by original_id and updated
                                         // under its portal id, so uploading the same event again
                                         // updates it rather than failing.
-                                        Event getEvent = await GetEvent(item.original_id);
-                                        if (getEvent != null)
+                                        Event existingEvent = await GetEvent(item.original_id);
+                                        if (existingEvent != null)
                                         {
-                                            item.id = getEvent.id;
-                                            test = await UpdateEvent(item);
-                                            if (String.IsNullOrEmpty(test.Response))
+                                            item.id = existingEvent.id;
+                                            eventResult = await UpdateEvent(item);
+                                            if (String.IsNullOrEmpty(eventResult.Response))
                                             {
                                                 xml.Root.Add(
                                                     new XElement("success",
-                                                    new XElement("eventid", test.Id),
+                                                    new XElement("eventid", eventResult.Id),
                                                     new XElement("event_originalid", item.original_id)));
                                             }
                                             else
@@ -1016,7 +1016,7 @@ namespace Zverejnovanie
                                                     new XElement("error",
                                                     new XElement("event_originalid", item.original_id),
                                                     new XElement("message", "Nepodarilo sa aktualizovať školenie."),
-                                                    new XElement("error", test.Response)));
+                                                    new XElement("error", eventResult.Response)));
                                             }
                                         }
                                         else
@@ -1028,7 +1028,7 @@ namespace Zverejnovanie
                                                 new XElement("error",
                                                 new XElement("event_originalid", item.original_id),
                                                 new XElement("message", "Nepodarilo sa aktualizovať školenie."),
-                                                new XElement("error", test.Response)));
+                                                new XElement("error", eventResult.Response)));
                                         }
                                     }
                                     else
@@ -1037,7 +1037,7 @@ namespace Zverejnovanie
                                             new XElement("error",
                                             new XElement("event_originalid", item.original_id),
                                             new XElement("message", "Nepodarilo sa vytvoriť školenie."),
-                                            new XElement("error", test.Response)));
+                                            new XElement("error", eventResult.Response)));
                                     }                                    
                                 }                                
                             }

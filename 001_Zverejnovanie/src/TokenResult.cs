@@ -28,7 +28,7 @@ class TokenResult
 	/// copies the value into Token. With no getter, it is never written back out.
 	/// </summary>
 	[Newtonsoft.Json.JsonProperty("access_token")]
-	string Token2
+	string AccessToken
 	{
 		set => Token = value;
 	}
