@@ -20,7 +20,7 @@ app.Use(async (context, next) =>
 {
     if (context.Request.Headers.Authorization != credentials)
     {
-        context.Response.StatusCode = 401;
+        context.Response.StatusCode = StatusCodes.Status401Unauthorized;
         return;
     }
     await oneAtATime.WaitAsync();
@@ -52,10 +52,10 @@ app.MapPost("/api/{name}/", async (string name, HttpRequest request) =>
     JsonObject item = await Read(request);
     string? error = Check(name, item, 0);
     if (error != null)
-        return Results.Text(error, "application/json", Encoding.UTF8, 400);
+        return Results.Text(error, "application/json", Encoding.UTF8, StatusCodes.Status400BadRequest);
     item["id"] = ++nextId;
     items[nextId] = item;
-    return Results.Json(item, json, statusCode: 201);
+    return Results.Json(item, json, statusCode: StatusCodes.Status201Created);
 });
 
 app.MapPut("/api/{name}/{id:int}/", async (string name, int id, HttpRequest request) =>
@@ -65,7 +65,7 @@ app.MapPut("/api/{name}/{id:int}/", async (string name, int id, HttpRequest requ
     JsonObject item = await Read(request);
     string? error = Check(name, item, id);
     if (error != null)
-        return Results.Text(error, "application/json", Encoding.UTF8, 400);
+        return Results.Text(error, "application/json", Encoding.UTF8, StatusCodes.Status400BadRequest);
     item["id"] = id;
     if (old["password_resets"] != null)
         item["password_resets"] = old["password_resets"]!.DeepClone();
