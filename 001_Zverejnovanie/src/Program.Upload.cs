@@ -685,113 +685,70 @@ namespace Zverejnovanie
                                             // The login found by GetUser is reused, whether or not
                                             // the customer had persons on the portal. Without one
                                             // a new login is created.
-                                            if (persons.Count > 0 || user > 0)
+                                            if (user > 0) //editing
                                             {
-                                                if (user > 0) //editing
+                                                // In this file item.user carries the governor's
+                                                // e-mail on input. A value without "@" is not taken
+                                                // as an address and leaves the login's e-mail as it
+                                                // is.
+                                                if (!String.IsNullOrEmpty(item.user) && item.user.Contains("@"))
                                                 {
-                                                    // In this file item.user carries the governor's
-                                                    // e-mail on input. A value without "@" is not taken
-                                                    // as an address and leaves the login's e-mail as it
-                                                    // is.
-                                                    if (!String.IsNullOrEmpty(item.user) && item.user.Contains("@"))
+                                                    // Compared without regard to case, so addresses
+                                                    // differing only in letter case cause no update.
+                                                    // Only an actual change updates the login and resets
+                                                    // its password.
+                                                    if (login.Email.ToLower() != item.user.ToLower())
                                                     {
-                                                        // Compared without regard to case, so addresses
-                                                        // differing only in letter case cause no update.
-                                                        // Only an actual change updates the login and resets
-                                                        // its password.
-                                                        if (login.Email.ToLower() != item.user.ToLower())
+                                                        login.Email = item.user;
+                                                        UserResult updatedUser = await UpdateUser(login);
+                                                        if (updatedUser.Id > 0)
                                                         {
-                                                            login.Email = item.user;
-                                                            UserResult updatedUser = await UpdateUser(login);
-                                                            if (updatedUser.Id > 0)
+                                                            xml.Root.Add(
+                                                                new XElement("success",
+                                                                new XElement("customer", custnr),
+                                                                new XElement("user", user),
+                                                                new XElement("email", item.user)));
+
+                                                            // Every e-mail change is followed by a password
+                                                            // reset, counted as done only when Response is
+                                                            // exactly "success".
+                                                            UserResult reset = await ResetPassword(updatedUser.Id);
+                                                            if (reset.Response == "success")
                                                             {
                                                                 xml.Root.Add(
                                                                     new XElement("success",
                                                                     new XElement("customer", custnr),
-                                                                    new XElement("user", user),
-                                                                    new XElement("email", item.user)));
-
-                                                                // Every e-mail change is followed by a password
-                                                                // reset, counted as done only when Response is
-                                                                // exactly "success".
-                                                                UserResult reset = await ResetPassword(updatedUser.Id);
-                                                                if (reset.Response == "success")
-                                                                {
-                                                                    xml.Root.Add(
-                                                                        new XElement("success",
-                                                                        new XElement("customer", custnr),
-                                                                        new XElement("user", "statutar" + custnr.ToString())));
-                                                                }
-                                                                else
-                                                                {
-                                                                    xml.Root.Add(
-                                                                        new XElement("error",
-                                                                        new XElement("customer", custnr),
-                                                                        new XElement("message", "Nepodarilo sa resetovať heslo pre štatutára."),
-                                                                        new XElement("error", reset.Response)));
-                                                                }
+                                                                    new XElement("user", "statutar" + custnr.ToString())));
                                                             }
                                                             else
                                                             {
                                                                 xml.Root.Add(
                                                                     new XElement("error",
                                                                     new XElement("customer", custnr),
-                                                                    new XElement("message", "Nepodarilo sa aktualizovať email pre uživateľa."),
-                                                                    new XElement("error", updatedUser.Response)));
+                                                                    new XElement("message", "Nepodarilo sa resetovať heslo pre štatutára."),
+                                                                    new XElement("error", reset.Response)));
                                                             }
-                                                        }
-                                                    }
-                                                    // After the e-mail handling, item.user is
-                                                    // overwritten with the login's id. The recreated
-                                                    // person therefore links to the existing login
-                                                    // whether or not the e-mail changed.
-                                                    item.user = user.ToString();
-                                                }
-                                                else
-                                                { 
-                                                    // The login name uses the source number, matching
-                                                    // the name GetUser searched for above.
-                                                    item.username = "statutar" + originalCustNr.ToString();
-                                                    UserResult newUser = await CreateUser(item);
-                                                    if (newUser.Id > 0)
-                                                    {
-                                                        item.user = newUser.Id.ToString();
-                                                        xml.Root.Add(
-                                                            new XElement("success",
-                                                            new XElement("userid", newUser.Id),
-                                                            new XElement("person_originalid", item.original_id)));
-
-                                                        // A newly created login always gets a password reset
-                                                        // right away.
-                                                        UserResult reset = await ResetPassword(newUser.Id);
-                                                        if (reset.Response == "success")
-                                                        {
-                                                            xml.Root.Add(
-                                                                new XElement("success",
-                                                                new XElement("customer", custnr),
-                                                                new XElement("user", item.username)));
                                                         }
                                                         else
                                                         {
                                                             xml.Root.Add(
                                                                 new XElement("error",
                                                                 new XElement("customer", custnr),
-                                                                new XElement("message", "Nepodarilo sa resetovať heslo pre štatutára."),
-                                                                new XElement("error", reset.Response)));
+                                                                new XElement("message", "Nepodarilo sa aktualizovať email pre uživateľa."),
+                                                                new XElement("error", updatedUser.Response)));
                                                         }
                                                     }
-                                                    else
-                                                    {
-                                                        xml.Root.Add(
-                                                            new XElement("error",
-                                                            new XElement("person_originalid", item.original_id),
-                                                            new XElement("message", "Nepodarilo sa vytvoriť použivateľa."),
-                                                            new XElement("error", newUser.Response)));
-                                                    }
                                                 }
+                                                // After the e-mail handling, item.user is
+                                                // overwritten with the login's id. The recreated
+                                                // person therefore links to the existing login
+                                                // whether or not the e-mail changed.
+                                                item.user = user.ToString();
                                             }
                                             else
-                                            {
+                                            { 
+                                                // The login name uses the source number, matching
+                                                // the name GetUser searched for above.
                                                 item.username = "statutar" + originalCustNr.ToString();
                                                 UserResult newUser = await CreateUser(item);
                                                 if (newUser.Id > 0)
@@ -802,6 +759,8 @@ namespace Zverejnovanie
                                                         new XElement("userid", newUser.Id),
                                                         new XElement("person_originalid", item.original_id)));
 
+                                                    // A newly created login always gets a password reset
+                                                    // right away.
                                                     UserResult reset = await ResetPassword(newUser.Id);
                                                     if (reset.Response == "success")
                                                     {
